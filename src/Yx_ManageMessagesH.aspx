@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="Yx_ManageMessagesH.aspx.cs" Inherits="Admin_Messages_Yx_ManageMessagesH" %>
+<%@ Page Language="C#" AutoEventWireup="true" ValidateRequest="false" CodeFile="Yx_ManageMessagesH.aspx.cs" Inherits="Admin_Messages_Yx_ManageMessagesH" %>
 <html>
 <head runat="server"><title>回复在线消息</title></head>
 <body>

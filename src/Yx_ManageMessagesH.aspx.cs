@@ -68,7 +68,7 @@ public partial class Admin_Messages_Yx_ManageMessagesH : System.Web.UI.Page
     private void UpdateHf(string id)//根据ID修正回复留言的状态
     {
         //如果输入项不为空则更新留言的回复信息
-        if (ClearInputString(TextBox2.Text.ToString(), TextBox2.Text.Length) != null)
+        if (ClearInputString(TextBox2.Text.ToString(), TextBox2.Text.Length) != "")
         {
             try
             {

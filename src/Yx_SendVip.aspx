@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="Yx_SendVip.aspx.cs" Inherits="Admin_Messages_Yx_SendVip" %>
+<%@ Page Language="C#" AutoEventWireup="true" ValidateRequest="false" CodeFile="Yx_SendVip.aspx.cs" Inherits="Admin_Messages_Yx_SendVip" %>
 <html>
 <head runat="server"><title>发送在线消息</title></head>
 <body>
