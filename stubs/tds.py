@@ -2,7 +2,7 @@
 # SQL Server 的替身（stand-in）：这里没有 SQL Server，这个小小的 TDS 7.4 服务器代替它。
 # 它在内存中的 SQLite 数据库上执行命名的 SQL 文件（先是架构），然后回答 Mono 的 SqlClient：
 # 登录、SQL 批处理、带 nvarchar 参数的 sp_executesql、Int32/DateTime/String 结果集、行数与错误。
-# 用法: python3 stubs/tds.py [--port 1433] 文件.sql ...
+# 用法: python3 stubs/tds.py 文件.sql ...
 import datetime, re, socket, sqlite3, struct, sys, threading
 
 COLLATION = b'\x09\x04\xd0\x00\x34'
@@ -136,7 +136,7 @@ def prelogin():
 def serve(sock):
     with sock:
         while True:
-            kind, message = None, b''
+            message = b''
             while True:
                 header = sock.recv(8, socket.MSG_WAITALL)
                 if len(header) < 8:
@@ -166,14 +166,11 @@ def serve(sock):
 
 
 def main(args):
-    port = 1433
-    if args[:1] == ['--port']:
-        port, args = int(args[1]), args[2:]
     for name in args:
         with open(name, encoding='utf-8') as f:
             db.executescript(translate(f.read()))
-    server = socket.create_server(('127.0.0.1', port))
-    print('tds stand-in listening on 127.0.0.1:%d' % port, flush=True)
+    server = socket.create_server(('127.0.0.1', 1433))
+    print('tds stand-in listening on 127.0.0.1:1433', flush=True)
     while True:
         threading.Thread(target=serve, args=(server.accept()[0],), daemon=True).start()
 

@@ -42,9 +42,14 @@ def rows(page):
     return re.findall(r'<td>([^<]*)</td><td>([^<]*)</td><td>[^<]*</td><td>(.*?)</td><td><a href="Yx_ManageMessagesH.aspx\?id=(\d+)"', page)
 
 
+def second_page(page):
+    """在列表页上翻到第 2 页"""
+    return rows(post('Yx_ManageMessages.aspx', page, __EVENTTARGET='GridView1', __EVENTARGUMENT='Page$2'))
+
+
 def all_rows():
     page = get('Yx_ManageMessages.aspx')
-    return rows(page) + rows(post('Yx_ManageMessages.aspx', page, __EVENTTARGET='GridView1', __EVENTARGUMENT='Page$2'))
+    return rows(page) + second_page(page)
 
 
 def state(id):
@@ -58,8 +63,7 @@ def test_list_newest_first_with_state_and_paging():
     assert first[0][1:] == ('carol', '未回复', '12')
     assert first[2][2] == '<font color=red>已回复</font>'
     assert 'Yx_DelMessages.aspx?id=12' in page
-    second = rows(post('Yx_ManageMessages.aspx', page, __EVENTTARGET='GridView1', __EVENTARGUMENT='Page$2'))
-    assert [r[0] for r in second] == ['m02', 'm01']
+    assert [r[0] for r in second_page(page)] == ['m02', 'm01']
 
 
 def test_reply():
