@@ -47,6 +47,8 @@ public partial class Admin_Messages_Yx_DelMessages : System.Web.UI.Page
         catch (Exception ex)
         {
             Response.Write("删除在线消息时出错！" + ex.Message);
+            Exsql.Close();
+            Response.End();
         }
         Exsql.Close();
     }

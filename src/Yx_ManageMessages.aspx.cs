@@ -34,10 +34,16 @@ public partial class Admin_Messages_Yx_ManageMessages : System.Web.UI.Page
         string selstring = "SELECT * FROM Yx_Messages ORDER BY Yx_Time DESC";
         SqlDataAdapter myadap = new SqlDataAdapter(selstring, Exc_sql.con);
         DataSet myset = new DataSet();
-        myadap.Fill(myset, "messages");
-        GridView1.DataSource = myset.Tables["messages"].DefaultView;
-        GridView1.DataBind();
-        Exc_sql.Close();
+        try
+        {
+            myadap.Fill(myset, "messages");
+            GridView1.DataSource = myset.Tables["messages"].DefaultView;
+            GridView1.DataBind();
+        }
+        finally
+        {
+            Exc_sql.Close();
+        }
     }
     /// <summary>
     /// 根据回复状态赋值

@@ -51,6 +51,8 @@ public partial class Admin_Messages_Yx_ManageMessagesH : System.Web.UI.Page
         catch (Exception ex)
         {
             Response.Write("查询记录时出错！<br>" + ex.Message);
+            Exc_sql.Close();
+            Response.End();
         }
         if (dr.Read())
         {
@@ -89,6 +91,8 @@ public partial class Admin_Messages_Yx_ManageMessagesH : System.Web.UI.Page
             catch (Exception ex)
             {
                 Response.Write("回复在线留言时出错！<br>" + ex.Message);
+                Exc_sql.Close();
+                Response.End();
             }
 
             Exc_sql.Close();

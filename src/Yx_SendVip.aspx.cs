@@ -97,6 +97,8 @@ public partial class Admin_Messages_Yx_SendVip : System.Web.UI.Page
                 catch (Exception ex)
                 {
                     Response.Write("添加在线信息时出错！<br>" + ex.Message);
+                    Exsql.Close();
+                    Response.End();
                 }
                 Exsql.Close();
                 Response.Write("<script>alert('发送成功！');location.href='Yx_SendVip.aspx';</script>");
@@ -187,6 +189,8 @@ public partial class Admin_Messages_Yx_SendVip : System.Web.UI.Page
             catch (Exception ex)
             {
                 Response.Write("添加群发在线消息时出错！<br>" + ex.Message);
+                Exsql.Close();
+                Response.End();
             }
         }
         Exsql.Close();
