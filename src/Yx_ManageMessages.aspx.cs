@@ -10,7 +10,7 @@ using System.Data.SqlClient;
 
 public partial class Admin_Messages_Yx_ManageMessages : System.Web.UI.Page
 {
-    private DrabeTra.YX_sql Exc_sql = new DrabeTra.YX_sql();
+    private DrabeTra.YX_sql Exsql = new DrabeTra.YX_sql();
     protected void Page_Load(object sender, EventArgs e)
     {
         if (!this.Page.IsPostBack)//判断是否第一次加载
@@ -25,14 +25,14 @@ public partial class Admin_Messages_Yx_ManageMessages : System.Web.UI.Page
     {
         try
         {
-            Exc_sql.Open();
+            Exsql.Open();
         }
         catch (Exception ex)
         {
             Response.Write("数据库连接失败！<br>" + ex.Message);
         }
         string selstring = "SELECT * FROM Yx_Messages ORDER BY Yx_Time DESC";
-        SqlDataAdapter myadap = new SqlDataAdapter(selstring, Exc_sql.con);
+        SqlDataAdapter myadap = new SqlDataAdapter(selstring, Exsql.con);
         DataSet myset = new DataSet();
         try
         {
@@ -42,7 +42,7 @@ public partial class Admin_Messages_Yx_ManageMessages : System.Web.UI.Page
         }
         finally
         {
-            Exc_sql.Close();
+            Exsql.Close();
         }
     }
     /// <summary>

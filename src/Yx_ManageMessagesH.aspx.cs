@@ -11,7 +11,7 @@ using System.Data.SqlClient;
 
 public partial class Admin_Messages_Yx_ManageMessagesH : System.Web.UI.Page
 {
-    private DrabeTra.YX_sql Exc_sql = new DrabeTra.YX_sql();
+    private DrabeTra.YX_sql Exsql = new DrabeTra.YX_sql();
     protected void Page_Load(object sender, EventArgs e)
     {
         if (!this.Page.IsPostBack)//判断是否第一次加载
@@ -34,14 +34,14 @@ public partial class Admin_Messages_Yx_ManageMessagesH : System.Web.UI.Page
     {
         try
         {
-            Exc_sql.Open();
+            Exsql.Open();
         }
         catch (Exception ex)
         {
             Response.Write("数据库连接失败！<br>" + ex.Message);
         }
         string selstring = "SELECT * FROM Yx_Messages WHERE Yx_ID=@id";
-        SqlCommand myCmd = new SqlCommand(selstring, Exc_sql.con);//读取要回复的留言内容
+        SqlCommand myCmd = new SqlCommand(selstring, Exsql.con);//读取要回复的留言内容
         myCmd.Parameters.AddWithValue("@id", str);
         SqlDataReader dr = null;
         try
@@ -51,7 +51,7 @@ public partial class Admin_Messages_Yx_ManageMessagesH : System.Web.UI.Page
         catch (Exception ex)
         {
             Response.Write("查询记录时出错！<br>" + ex.Message);
-            Exc_sql.Close();
+            Exsql.Close();
             Response.End();
         }
         if (dr.Read())
@@ -74,14 +74,14 @@ public partial class Admin_Messages_Yx_ManageMessagesH : System.Web.UI.Page
         {
             try
             {
-                Exc_sql.Open();
+                Exsql.Open();
             }
             catch (Exception ex)
             {
                 Response.Write("数据库连接失败！<br>" + ex.Message);
             }
             string upstring = "UPDATE Yx_Messages SET Yx_Back=@back,Yx_Hf='1' WHERE Yx_ID=@id";
-            SqlCommand myCmd = new SqlCommand(upstring, Exc_sql.con);//更新SQL
+            SqlCommand myCmd = new SqlCommand(upstring, Exsql.con);//更新SQL
             myCmd.Parameters.AddWithValue("@back", ClearInputString(TextBox2.Text.ToString(), TextBox2.Text.Length));
             myCmd.Parameters.AddWithValue("@id", id);
             try
@@ -91,11 +91,11 @@ public partial class Admin_Messages_Yx_ManageMessagesH : System.Web.UI.Page
             catch (Exception ex)
             {
                 Response.Write("回复在线留言时出错！<br>" + ex.Message);
-                Exc_sql.Close();
+                Exsql.Close();
                 Response.End();
             }
 
-            Exc_sql.Close();
+            Exsql.Close();
             Response.Write("<script>alert('回复成功！');location.href='Yx_ManageMessages.aspx';</script>");
             Response.End();
         }
