@@ -14,7 +14,7 @@ public partial class Admin_Messages_Yx_DelMessages : System.Web.UI.Page
     {
         if (Request.QueryString["id"] != null)//判断传入的参数是否为正确参数
         {
-            DelMessages(Request.QueryString["id"].ToString());
+            DelMessages(Request.QueryString["id"]);
             Response.Write("<script>alert('删除成功！');location.href='Yx_ManageMessages.aspx';</script>");
             Response.End();
         }

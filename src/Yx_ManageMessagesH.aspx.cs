@@ -18,7 +18,7 @@ public partial class Admin_Messages_Yx_ManageMessagesH : System.Web.UI.Page
         {
             if (Request.QueryString["id"] != null)//判断传入参数是否正确
             {
-                BindContent(Request.QueryString["id"].ToString());
+                BindContent(Request.QueryString["id"]);
             }
             else
             {
@@ -70,7 +70,7 @@ public partial class Admin_Messages_Yx_ManageMessagesH : System.Web.UI.Page
     private void UpdateHf(string id)//根据ID修正回复留言的状态
     {
         //如果输入项不为空则更新留言的回复信息
-        if (ClearInputString(TextBox2.Text.ToString(), TextBox2.Text.Length) != "")
+        if (ClearInputString(TextBox2.Text, TextBox2.Text.Length) != "")
         {
             try
             {
@@ -82,7 +82,7 @@ public partial class Admin_Messages_Yx_ManageMessagesH : System.Web.UI.Page
             }
             string upstring = "UPDATE Yx_Messages SET Yx_Back=@back,Yx_Hf='1' WHERE Yx_ID=@id";
             SqlCommand myCmd = new SqlCommand(upstring, Exsql.con);//更新SQL
-            myCmd.Parameters.AddWithValue("@back", ClearInputString(TextBox2.Text.ToString(), TextBox2.Text.Length));
+            myCmd.Parameters.AddWithValue("@back", ClearInputString(TextBox2.Text, TextBox2.Text.Length));
             myCmd.Parameters.AddWithValue("@id", id);
             try
             {

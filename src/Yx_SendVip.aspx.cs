@@ -74,7 +74,7 @@ public partial class Admin_Messages_Yx_SendVip : System.Web.UI.Page
     {
         if (username.SelectedIndex != -1)
         {
-            if ((ClearInputString(title1.Text.ToString(), title1.Text.Length) != "") && (ClearInputString(content1.Text.ToString(), content1.Text.Length) != ""))
+            if ((ClearInputString(title1.Text, title1.Text.Length) != "") && (ClearInputString(content1.Text, content1.Text.Length) != ""))
             {
                 try
                 {
@@ -86,10 +86,10 @@ public partial class Admin_Messages_Yx_SendVip : System.Web.UI.Page
                 }
                 string sendstring = "INSERT INTO Yx_Messages(Yx_UserName,Yx_SendID,Yx_Title,Yx_Content,Yx_Hf) VALUES(@username,@sendid,@title,@content,'1')";
                 SqlCommand myCmd = new SqlCommand(sendstring, Exsql.con);
-                myCmd.Parameters.AddWithValue("@username", username.SelectedItem.Text.ToString());
-                myCmd.Parameters.AddWithValue("@sendid", username.SelectedValue.ToString());
-                myCmd.Parameters.AddWithValue("@title", ClearInputString(title1.Text.ToString(), title1.Text.Length));
-                myCmd.Parameters.AddWithValue("@content", ClearInputString(content1.Text.ToString(), content1.Text.Length));
+                myCmd.Parameters.AddWithValue("@username", username.SelectedItem.Text);
+                myCmd.Parameters.AddWithValue("@sendid", username.SelectedValue);
+                myCmd.Parameters.AddWithValue("@title", ClearInputString(title1.Text, title1.Text.Length));
+                myCmd.Parameters.AddWithValue("@content", ClearInputString(content1.Text, content1.Text.Length));
                 try
                 {
                     myCmd.ExecuteNonQuery();
@@ -178,10 +178,10 @@ public partial class Admin_Messages_Yx_SendVip : System.Web.UI.Page
         {
             string inallstring = "INSERT INTO Yx_Messages(Yx_UserName,Yx_SendID,Yx_Title,Yx_Content,Yx_Hf) VALUES(@username,@sendid,@title,@content,'1')";
             SqlCommand myCmd = new SqlCommand(inallstring, Exsql.con);
-            myCmd.Parameters.AddWithValue("@username", item.Text.ToString());
-            myCmd.Parameters.AddWithValue("@sendid", item.Value.ToString());
-            myCmd.Parameters.AddWithValue("@title", ClearInputString(title2.Text.ToString(), title2.Text.Length));
-            myCmd.Parameters.AddWithValue("@content", ClearInputString(content2.Text.ToString(), content2.Text.Length));
+            myCmd.Parameters.AddWithValue("@username", item.Text);
+            myCmd.Parameters.AddWithValue("@sendid", item.Value);
+            myCmd.Parameters.AddWithValue("@title", ClearInputString(title2.Text, title2.Text.Length));
+            myCmd.Parameters.AddWithValue("@content", ClearInputString(content2.Text, content2.Text.Length));
             try
             {
                 myCmd.ExecuteNonQuery();
