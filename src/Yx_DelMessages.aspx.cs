@@ -27,7 +27,7 @@ public partial class Admin_Messages_Yx_DelMessages : System.Web.UI.Page
     /// <summary>
     /// 根据ID删除在线消息
     /// </summary>
-    private void DelMessages(string no)//根据ID删除在线消息
+    private void DelMessages(string id)//根据ID删除在线消息
     {
         try
         {
@@ -39,7 +39,7 @@ public partial class Admin_Messages_Yx_DelMessages : System.Web.UI.Page
         }
         string delstring = "DELETE  FROM Yx_Messages WHERE Yx_ID=@id";
         SqlCommand myCmd = new SqlCommand(delstring, Exsql.con);//新建删除语句
-        myCmd.Parameters.AddWithValue("@id", no);
+        myCmd.Parameters.AddWithValue("@id", id);
         try//删除该在线留言
         {
             myCmd.ExecuteNonQuery();

@@ -48,14 +48,14 @@ public partial class Admin_Messages_Yx_ManageMessages : System.Web.UI.Page
     /// <summary>
     /// 根据回复状态赋值
     /// </summary>
-    public string StateShow(int no)//根据回复状态赋值
+    public string StateShow(int state)//根据回复状态赋值
     {
         string str = "";
-        if (no == 0)
+        if (state == 0)
         {
             str = "未回复";
         }
-        if (no == 1)
+        if (state == 1)
         {
             str = "<font color=red>已回复</font>";
         }

@@ -30,7 +30,7 @@ public partial class Admin_Messages_Yx_ManageMessagesH : System.Web.UI.Page
     /// <summary>
     /// 根据ID绑定要回复的留言
     /// </summary>
-    private void BindContent(string str)//根据ID绑定要回复的留言
+    private void BindContent(string id)//根据ID绑定要回复的留言
     {
         try
         {
@@ -42,7 +42,7 @@ public partial class Admin_Messages_Yx_ManageMessagesH : System.Web.UI.Page
         }
         string selstring = "SELECT * FROM Yx_Messages WHERE Yx_ID=@id";
         SqlCommand myCmd = new SqlCommand(selstring, Exsql.con);//读取要回复的留言内容
-        myCmd.Parameters.AddWithValue("@id", str);
+        myCmd.Parameters.AddWithValue("@id", id);
         SqlDataReader dr = null;
         try
         {
