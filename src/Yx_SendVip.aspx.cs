@@ -36,8 +36,8 @@ public partial class Admin_Messages_Yx_SendVip : System.Web.UI.Page
         DataSet dbset = new DataSet();
         try
         {
-            SqlDataAdapter mydadp = new SqlDataAdapter(dbsql, Exsql.con);
-            mydadp.Fill(dbset, "users");
+            SqlDataAdapter myadap = new SqlDataAdapter(dbsql, Exsql.con);
+            myadap.Fill(dbset, "users");
             username.DataSource = dbset.Tables["users"].DefaultView;
             username.DataTextField = "YX_User";
             username.DataValueField = "YX_UserID";
